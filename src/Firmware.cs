@@ -88,11 +88,11 @@ namespace DSP8_50_MVVM
         void Upload_PCS(ref byte[] bImage, string version)
         {
             byte[] packet = new byte[bImage.Length + 193];
-            byte[] bytes = Encoding.UTF8.GetBytes(Settings.Default.OLED_Description);
+            byte[] bytes = Encoding.UTF8.GetBytes(Settings.Default.PSC_Description);
             Array.Copy(bytes, 0, packet, 0, Math.Min(bytes.Length, 48));
             bytes = Encoding.UTF8.GetBytes(version);
             Array.Copy(bytes, 0, packet, 48, Math.Min(bytes.Length, 48));
-            bytes = Encoding.UTF8.GetBytes(Settings.Default.OLED_Date);
+            bytes = Encoding.UTF8.GetBytes(Settings.Default.PSC_Date);
             Array.Copy(bytes, 0, packet, 96, Math.Min(bytes.Length, 48));
             int ImageSize = bImage.Length;
             bytes = Encoding.UTF8.GetBytes(bImage.Length.ToString());
@@ -641,7 +641,7 @@ namespace DSP8_50_MVVM
                 TextViewerCR = string.Format("Erasing {0} Sectors at Address {1:x4}", numSectors, address);
                 Utils.Erase_4K_Sectors(address, numSectors);
                 Thread.Sleep(numSectors * 25 + 25);
-                Utils.WriteBlocks(address, packet.Length, 0, packet, false);
+                WriteBlocks(address, packet.Length, 0, packet, false);
             }
 
         }
@@ -1200,7 +1200,7 @@ namespace DSP8_50_MVVM
             new_report[7] = (byte)(EndAddress >> 24);
             new_report[8] = (byte)(EndAddress >> 16);
             new_report[9] = (byte)(EndAddress >> 8);
-            new_report[10] = (byte)(StartAddress >> 0);
+            new_report[10] = (byte)(EndAddress >> 0);
             new_report[11] = 0;				// Port
             new_report[12] = (byte)Count;
             Array.Copy(Data, 0, new_report, 13, Count);

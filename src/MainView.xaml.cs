@@ -9,14 +9,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using UI_Element;
 using DSP8_50_MVVM.Controls;
 using DSP8_50_MVVM.Model;
 using DSP8_50_MVVM.Themes;
 using DSP8_50_MVVM.Helper;
 using DSP8_50_MVVM.ViewModel;
 using DSP8_50_MVVM.DataModel;
-using DSP8_50_MVVM.Model.Device_list;
 using DSP8_50_MVVM.Windows;
 using LedControl;
 

@@ -65,6 +65,7 @@ namespace DSP8_50_MVVM.Helper
         public const byte CMD_START_APP = 19;
         public const byte CMD_AUDIO_MGR_R = 20;
         public const byte CMD_CROSSOVER_R = 22;
+        public const byte CMD_CROSSOVER_W = 23;
         public const byte CMD_MIXER_R = 24;
         public const byte CMD_LABELS_R = 26;
         public const byte CMD_DELAY_R = 30;

@@ -321,7 +321,7 @@ namespace DSP8_50_MVVM.Helper
             // Seven dirty bytes give 56 flag bits, which covers the PSC_Dirty values 0 to 48.
             if (len != Dirty_Array_Size) return false;
 
-            vm.firmware.TextViewer = "";
+            vm.Debug_TextViewer = "";
 
             int index = 0;
             bool done = false;
@@ -339,10 +339,10 @@ namespace DSP8_50_MVVM.Helper
                     }
                 }
                 if (!done)
-                    vm.firmware.TextViewer += "\r";
+                    vm.Debug_TextViewer += "\r";
             }
 
-            vm.firmware.TextViewer += "\r";
+            vm.Debug_TextViewer += "\r";
 
             Stack<PSC_Dirty> DirtyStack = Find_Dirty(len, ref returnPacket);
             while (DirtyStack.Count > 0)
@@ -393,10 +393,9 @@ namespace DSP8_50_MVVM.Helper
 
                 vm.Update_parametric_controls();
                 vm.Debug_TextViewer += $"\rFound {val} at index {(int)val}";
-                // The timer mute is turned back on only inside this loop, so if no flags are set
-                // it stays disabled after the call.
-                vm.enable_timer_mute = true;
             }
+
+            vm.enable_timer_mute = true;
 
             vm.UpdateAll();
             ComputeResponse.ComputePeqGains(-1);

@@ -437,19 +437,19 @@ namespace DSP8_50_MVVM.Model
             b |= (byte)(_phase_out_7 == true ? 0x80 : 0x00);
 
             // The report is 65 bytes. Byte 0 is 0, byte 1 is the 0xA5 marker, byte 2 is the
-            // command, then the payload follows. The checksum is taken over the first 3 bytes plus
-            // the payload position, using the same layout as Send and mute.
+            // command, then the payload follows. The checksum is taken over every byte before it,
+            // using the same layout as Send and mute.
             byte[] send_val = new byte[65];
 
             send_val[0] = 0;
             send_val[1] = 0xA5;
             send_val[2] = 0xCE;
             send_val[3] = b;
-            send_val[4] = Utils.CalcChecksum(send_val, 3);
+            send_val[4] = Utils.CalcChecksum(send_val, 4);
 
             if (USB.Write(ref send_val) == true)
             {
-                if (USB.GetAck() != USB.Errors.Success)
+                if (USB.GetAck() != USB.Errors.OK)
                 {
                     return false;
                 }
@@ -874,7 +874,7 @@ namespace DSP8_50_MVVM.Model
 
             if (USB.Write(ref send_val) == true)
             {
-                if (USB.GetAck() != USB.Errors.Success)
+                if (USB.GetAck() != USB.Errors.OK)
                 {
                     return false;
                 }

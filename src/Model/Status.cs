@@ -53,7 +53,7 @@ namespace DSP8_50_MVVM.Model
         {
 			vm = _vm;
 			
-			start = false;
+			start = true;
         }
 
 		public string Software_Version
@@ -452,6 +452,7 @@ namespace DSP8_50_MVVM.Model
 				{
 					_temperature[i] = _temperature[0];
 				}
+				start = false;
 			}
 			// Wraps from 31 back to 0.
 			temperature_index = (temperature_index == _temperature.Length - 1) ? 0 : temperature_index+1;
@@ -493,7 +494,7 @@ namespace DSP8_50_MVVM.Model
 			OnPropertyChanged("TurnOn_In");
 			OnPropertyChanged("TurnOn_Out");
 			OnPropertyChanged("Digital_Detect");
-			OnPropertyChanged("Label_Sample_Rate");
+			OnPropertyChanged("Sample_Size");
 
 			vm.setup.OnPropertyChanged("Current_PSC_Password");
 

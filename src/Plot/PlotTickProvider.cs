@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using SciChart.Charting.Numerics.CoordinateCalculators;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Charting.Numerics.TickProviders;
-using SciChart.Data.Numerics.PixelCoercion;
 
 namespace DSP8_50_MVVM.Plot
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SciChart.Charting.Visuals;
 using SciChart.Charting.Visuals.Axes;
-using SciChart.Drawing.Common;
 using System.Windows.Media.Media3D;
 using Point = System.Windows.Point;
 using SciChart.Charting;

@@ -5,7 +5,6 @@ using SciChart.Charting.Visuals.Axes.LabelProviders;
 using SciChart.Data.Model;
 using SciChart.Charting.Model.DataSeries;
 using System.Windows;
-using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Numerics.TickProviders;
 using System.Windows.Media;
 using System.Windows.Controls;

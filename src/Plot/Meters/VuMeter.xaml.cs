@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using SciChart.Data.Model;
 using SciChart.Charting.Model;
 using SciChart.Charting.Visuals;
-using SciChart.Charting.Visuals.Annotations;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Charting.Visuals.RenderableSeries;
 using SciChart.Charting.Model.DataSeries;
