@@ -421,7 +421,7 @@ namespace DSP8_50_MVVM.Model
         /// <summary>
         /// Packs the eight polarity flags into one byte, with output 0 in bit 0 and output 7 in bit
         /// 7, and sends it as command 0xCE. Returns true only when the write succeeds and the
-        /// device answers with Success.
+        /// device answers with OK.
         /// </summary>
         internal bool SendPhase()
         {
