@@ -33,14 +33,14 @@ namespace DSP8_50_MVVM.ViewModel
         public Packets packets;
         public ObservableCollection<PEQ_F_Q_G> peq_f_q_g_collection = new ObservableCollection<PEQ_F_Q_G>();
 
-        public ucCrossover ucCrossover_ch_1 = new ucCrossover(0);
-        public ucCrossover ucCrossover_ch_2 = new ucCrossover(1);
-        public ucCrossover ucCrossover_ch_3 = new ucCrossover(2);
-        public ucCrossover ucCrossover_ch_4 = new ucCrossover(3);
-        public ucCrossover ucCrossover_ch_5 = new ucCrossover(4);
-        public ucCrossover ucCrossover_ch_6 = new ucCrossover(5);
-        public ucCrossover ucCrossover_ch_7 = new ucCrossover(6);
-        public ucCrossover ucCrossover_ch_8 = new ucCrossover(7);
+        public ucCrossover ucCrossover_ch_1;
+        public ucCrossover ucCrossover_ch_2;
+        public ucCrossover ucCrossover_ch_3;
+        public ucCrossover ucCrossover_ch_4;
+        public ucCrossover ucCrossover_ch_5;
+        public ucCrossover ucCrossover_ch_6;
+        public ucCrossover ucCrossover_ch_7;
+        public ucCrossover ucCrossover_ch_8;
         internal ucCrossover[] crossovers;
 
         public Connected_Device_Enum current_device = Connected_Device_Enum.NONE;
@@ -84,6 +84,14 @@ namespace DSP8_50_MVVM.ViewModel
                 peq_f_q_g_collection.Add(new PEQ_F_Q_G(Constants.ThirdOctaveFreq[band], 0, Constants.default_q, band));
             ComputeResponse.Init(ref peq_f_q_g_collection);
 
+            ucCrossover_ch_1 = new ucCrossover(0);
+            ucCrossover_ch_2 = new ucCrossover(1);
+            ucCrossover_ch_3 = new ucCrossover(2);
+            ucCrossover_ch_4 = new ucCrossover(3);
+            ucCrossover_ch_5 = new ucCrossover(4);
+            ucCrossover_ch_6 = new ucCrossover(5);
+            ucCrossover_ch_7 = new ucCrossover(6);
+            ucCrossover_ch_8 = new ucCrossover(7);
             crossovers = new ucCrossover[] { ucCrossover_ch_1, ucCrossover_ch_2, ucCrossover_ch_3, ucCrossover_ch_4,
                                              ucCrossover_ch_5, ucCrossover_ch_6, ucCrossover_ch_7, ucCrossover_ch_8 };
             mv.stk_panel_CH_1_Crossover.Children.Add(ucCrossover_ch_1);
