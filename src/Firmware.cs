@@ -100,7 +100,7 @@ namespace DSP8_50_MVVM
             Array.Copy(bImage, 0, packet, 192, bImage.Length);
             packet[bImage.Length + 192] = Utils.CalcChecksum(packet, packet.Length - 1);
 
-            int numSectors = ImageSize / NUM_BYTES_PER_4096_SECTOR;
+            int numSectors = packet.Length / NUM_BYTES_PER_4096_SECTOR;
             numSectors++;
             Utils.Erase_4K_Sectors(NUM_BYTES_PER_4096_SECTOR * 16, numSectors);
             Thread.Sleep(numSectors * 25 + 25);
@@ -444,7 +444,7 @@ namespace DSP8_50_MVVM
             new_report[0] = 0;
             TextViewerCR = "*********Erasing Flash*********";
 
-            if (!Simulate) return false;
+            if (!Simulate) { sr.Close(); return false; }
             string line = "";
             char[] delims = { ' ' };
             uint[] buff = new uint[30000];
@@ -585,6 +585,10 @@ namespace DSP8_50_MVVM
                         Transfer_Bluetooth_Code_to_EEProm(openFileDialog.FileName);
                     }
                 }
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+                {
+                    DarkMessageBox.Show(e.Message, "Error");
+                }
                 catch
                 {
                     DarkMessageBox.Show("Filename must have version number appended,\nsuch as 'configuration_#12345678.cfg'", "Error");
@@ -634,7 +638,7 @@ namespace DSP8_50_MVVM
             Array.Copy(bImage, 0, packet, 192, bImage.Length);
             packet[bImage.Length + 192] = Utils.CalcChecksum(packet, packet.Length - 1);
 
-            int numSectors = ImageSize / NUM_BYTES_PER_4096_SECTOR;
+            int numSectors = packet.Length / NUM_BYTES_PER_4096_SECTOR;
             numSectors++;
             if (!bSimulate)
             {
@@ -852,10 +856,10 @@ namespace DSP8_50_MVVM
 
         private void Execute_Program_PSC_From_Web(object obj)
         {
-            WebClient client = new WebClient();
+            using WebClient client = new WebClient();
             try
             {
-                string url = "http://ps8.alritec.example/wpf_ps8/versions.txt?user=add serial # here";
+                string url = "https://ps8.alritec.example/wpf_ps8/versions.txt?user=add serial # here";
 
                 byte[] loaderBuffer = client.DownloadData(url);
                 string[] lines = Encoding.Default.GetString(loaderBuffer).Replace("\r\n", "").Trim().ToLower().Split(';');
@@ -889,7 +893,7 @@ namespace DSP8_50_MVVM
                     DarkMessageBox.Show("Could not find the PSC firmware file, Notice");
                     return;
                 }
-                url = "http://ps8.alritec.example/wpf_ps8/" + psc_version.Replace("#", "%23") + "?user=add serial # here";
+                url = "https://ps8.alritec.example/wpf_ps8/" + psc_version.Replace("#", "%23") + "?user=add serial # here";
                 loaderBuffer = client.DownloadData(url);
 
                 PSC_Version_Loader = ParseVersion(psc_version);
@@ -905,7 +909,7 @@ namespace DSP8_50_MVVM
             WebClient client = new WebClient();
             try
             {
-                string url = "http://ps8.alritec.example/wpf_ps8/versions.txt?user=add serial # here";
+                string url = "https://ps8.alritec.example/wpf_ps8/versions.txt?user=add serial # here";
                 byte[] buffer = client.DownloadData(url);
                 string s = Encoding.Default.GetString(buffer).Replace("\r\n", "").Trim().ToLower();
                 string[] lines = s.Split(';');
@@ -937,7 +941,7 @@ namespace DSP8_50_MVVM
                 {
                     return;
                 }
-                url = "http://ps8.alritec.example/wpf_ps8/" + ps8_version.Replace("#", "%23") + "?user=add serial # here";
+                url = "https://ps8.alritec.example/wpf_ps8/" + ps8_version.Replace("#", "%23") + "?user=add serial # here";
                 buffer = client.DownloadData(url);
 
                 MemoryStream memstream = new MemoryStream(buffer);
@@ -959,9 +963,7 @@ namespace DSP8_50_MVVM
                     vm.Connected_Device = MainViewModel.Connected_Device_Enum.BOOTLOADER;
 
                 }
-                programFromLocal(newms, Firmware.ProgrammingType.Program, 32);
-
-                if (Simulate == false)
+                if (programFromLocal(newms, Firmware.ProgrammingType.Program, 32) && Simulate == false)
                 {
                     Start_PS8();
                 }
@@ -1009,9 +1011,7 @@ namespace DSP8_50_MVVM
 
             if (openFileDialog.ShowDialog() == true)
             {
-                programFromLocalDEC(openFileDialog.FileName);
-
-                if (Simulate == false)
+                if (programFromLocalDEC(openFileDialog.FileName) && Simulate == false)
                 {
                     Start_PS8();
                 }
@@ -1036,7 +1036,8 @@ namespace DSP8_50_MVVM
 
                 inputStream.Close();
 
-                programFromLocal(memstream, DSP8_50_MVVM.Firmware.ProgrammingType.Program, 32);
+                if (!programFromLocal(memstream, DSP8_50_MVVM.Firmware.ProgrammingType.Program, 32))
+                    return false;
             }
 
             catch (Exception e)
@@ -1091,7 +1092,7 @@ namespace DSP8_50_MVVM
                 TextViewerCR += string.Format("\nCurrent version: {0}", oldVersionId);
                 TextViewerCR += string.Format("\nNew {0}", sVersion);
                 if (ExpressionDark.DarkMessageBox.Show(string.Format("This will erase the current version ({0} and reprogram the device to version {1}." + System.Environment.NewLine + "Make sure that you have saved your settings on all profiles." + System.Environment.NewLine + "Please do not interrupt the process." + System.Environment.NewLine + "Continue ?", oldVersionId, incoming_eepromversionId), "Notice", DarkMessageBox.Buttons.OKCancel, DarkMessageBox.Icon.Question) == System.Windows.Forms.DialogResult.Cancel)
-                    return false;
+                    return true;
 
                 TextViewerCR += "\nErasing...";
                 line = sr.ReadLine();		// erase memory
@@ -1150,12 +1151,14 @@ namespace DSP8_50_MVVM
                 catch (Exception e)
                 {
                     DarkMessageBox.Show(string.Format("Line: {0}, StartAddress {1:X4}", lineCount, StartAddress) + e.Message);
+                    return false;
                 }
                 Mouse.OverrideCursor = null;
             }
             catch (Exception e)
             {
                 DarkMessageBox.Show(e.Message);
+                return false;
             }
             TextViewerCR += "\nProgramming complete!";
             return true;

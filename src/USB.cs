@@ -44,7 +44,8 @@ namespace DSP8_50_MVVM
         internal static bool Init_Usb(UInt16 vendorID, UInt16 productID)
         {
             // Only the interface with a 65-byte input report is taken: one report ID byte plus a
-            // 64-byte payload.
+            // 64-byte payload. Any earlier stream is closed first.
+            Close();
             usb_device = loader.GetDevices(vendorID, productID).FirstOrDefault(d => d.MaxInputReportLength == 65);
             Enabled = true;
 

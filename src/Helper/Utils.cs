@@ -248,10 +248,11 @@ namespace DSP8_50_MVVM.Helper
         /// <summary>
         /// This pulls every settings block from the device in order and only then refreshes the
         /// view. The timer mute stays disabled throughout and is turned back on even after an
-        /// exception.
+        /// exception, which is logged and makes the result false.
         /// </summary>
         internal static bool Init_Dirty()
         {
+            bool result = true;
             vm.enable_timer_mute = false;
             vm.Debug_TextViewer = "";
             Stopwatch stopwatch = new Stopwatch();
@@ -277,9 +278,10 @@ namespace DSP8_50_MVVM.Helper
                 vm.UpdateAll();
                 ComputeResponse.ComputePeqGains(-1);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                ;
+                Write_Log_file("Init_Dirty() " + e.Message);
+                result = false;
             }
 
             stopwatch.Stop();
@@ -290,7 +292,7 @@ namespace DSP8_50_MVVM.Helper
 
             log_file_stream.Flush();
             vm.peq.UpdateBands();
-            return true;
+            return result;
 
         }
 
@@ -303,8 +305,6 @@ namespace DSP8_50_MVVM.Helper
         internal static bool Get_Dirty(bool clear_dirty = false)
         {
             if (!USB.OnLine) return false;
-
-            vm.enable_timer_mute = false;
 
             byte[] pout = new byte[Constants.USB_PACKET_SIZE];
             pout[0] = Constants.CMD_REPORT_ID;
@@ -321,6 +321,7 @@ namespace DSP8_50_MVVM.Helper
             // Seven dirty bytes give 56 flag bits, which covers the PSC_Dirty values 0 to 48.
             if (len != Dirty_Array_Size) return false;
 
+            vm.enable_timer_mute = false;
             vm.Debug_TextViewer = "";
 
             int index = 0;
@@ -616,7 +617,7 @@ namespace DSP8_50_MVVM.Helper
 
         /// <summary>
         /// Lines that start with # are skipped. A trailing comment is removed together with the
-        /// character just before it, so "a #x" becomes "a". A # at index 0 never reaches this cut.
+        /// spaces before it, so "a #x" and "a#x" become "a". A # at index 0 never reaches this cut.
         /// </summary>
         public static bool GetLine(StreamReader sr, ref string s)
         {
@@ -630,7 +631,7 @@ namespace DSP8_50_MVVM.Helper
                     int index = s.IndexOf('#');
                     if (index > 0)
                     {
-                        s = s.Remove(index - 1);
+                        s = s.Remove(index).TrimEnd();
                     }
 
                     return true;

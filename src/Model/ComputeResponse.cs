@@ -222,7 +222,7 @@ namespace DSP8_50_MVVM.Model
             ComputeResponse.UpDatePlot();
             stopWatch.Stop();
 
-            if (ComputeResponse.main_View.performance != null)
+            if (ComputeResponse.main_View?.performance != null)
             {
                 // This time spans clearing, recomputing and redrawing all channels.
                 ComputeResponse.main_View.performance.Elapsed_3 = String.Format("{0}", stopWatch.Elapsed);
@@ -279,7 +279,7 @@ namespace DSP8_50_MVVM.Model
                         case Slopes.dB_18:
                             return S / (1.0d + S) * hp_transfer(S, 1);
                         case Slopes.dB_24:
-                            return hp_transfer(S, 0.5412) * hp_transfer(S, 1.3607);
+                            return hp_transfer(S, 0.5412) * hp_transfer(S, 1.3066);
                         case Slopes.dB_30:
                             return S / (1.0d + S) * hp_transfer(S, 0.618) * hp_transfer(S, 1.6182);
                         case Slopes.dB_36:
@@ -374,7 +374,7 @@ namespace DSP8_50_MVVM.Model
                         case Slopes.dB_18:
                             return 1.0d / (1.0d + S) * lp_transfer(S, 1.0d);
                         case Slopes.dB_24:
-                            return lp_transfer(S, 0.5412) * lp_transfer(S, 1.3607);
+                            return lp_transfer(S, 0.5412) * lp_transfer(S, 1.3066);
                         case Slopes.dB_30:
                             return 1.0d / (1.0d + S) * lp_transfer(S, 0.618) * lp_transfer(S, 1.6182);
                         case Slopes.dB_36:
@@ -418,6 +418,27 @@ namespace DSP8_50_MVVM.Model
                             return lp_transfer(S, 0.5) * lp_transfer(S, 1.0) * lp_transfer(S, 1.0);
                         case Slopes.dB_48: 
                             return lp_transfer(S, 0.54) * lp_transfer(S, 1.34) * lp_transfer(S, 0.54) * lp_transfer(S, 1.34);
+                    }
+                    break;
+                case "Chebychev":
+                    switch (slope)
+                    {
+                        case Slopes.dB_6:
+                            return 1.0d / (1 + S);
+                        case Slopes.dB_12:
+                            return lp_transfer(S, 0.864);
+                        case Slopes.dB_18:
+                            return 1.0d / (1 + S) * lp_transfer(S, 1.71);
+                        case Slopes.dB_24:
+                            return lp_transfer(S, 0.7051) * lp_transfer(S, 2.939);
+                        case Slopes.dB_30:
+                            return 1.0d / (1 + S) * lp_transfer(S, 1.188) * lp_transfer(S, 4.4545);
+                        case Slopes.dB_36:
+                            return lp_transfer(S, 0.6836) * lp_transfer(S, 1.811) * lp_transfer(S, 6.512);
+                        case Slopes.dB_42:
+                            return 1.0d / (1 + S) * lp_transfer(S, 1.092) * lp_transfer(S, 2.577) * lp_transfer(S, 8.849);
+                        case Slopes.dB_48: 
+                            return lp_transfer(S, 0.6767) * lp_transfer(S, 1.611) * lp_transfer(S, 3.466) * lp_transfer(S, 11.53);
                     }
                     break;
             }

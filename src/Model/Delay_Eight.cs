@@ -219,6 +219,8 @@ namespace DSP8_50_MVVM.Model
         {
             OnPropertyChanged("Max_Delay_Units");
             OnPropertyChanged("Tick_Frequency");
+            OnPropertyChanged("Small_Change");
+            OnPropertyChanged("Large_Change");
             OnPropertyChanged("sDelay_Units");
             for (int i = 0; i != 8; ++i)
             {

@@ -1,3 +1,4 @@
+using Apex.MVVM;
 using DSP8_50_MVVM.Helper;
 using System.Windows;
 using System.Windows.Input;
@@ -12,8 +13,7 @@ namespace DSP8_50_MVVM.Model
         public ICommand CheckBox_Show_Memory { get; private set; }
 
         /// <summary>
-        /// Shows the window handed in at construction; the constructor never assigns
-        /// CheckBox_Show_Memory, so it stays null.
+        /// Shows the window handed in at construction; CheckBox_Show_Memory runs it.
         /// </summary>
         void Execute_Show_Memory_Command(object obj)
         {
@@ -27,6 +27,7 @@ namespace DSP8_50_MVVM.Model
         public LocalDebug(Window _window)
         {
             window = _window;
+            CheckBox_Show_Memory = new Command(Execute_Show_Memory_Command);
         }
 
         public bool isChecked

@@ -71,9 +71,8 @@ namespace DSP8_50_MVVM.Plot
 
             for (int i = 0; i != Helper.Constants.PLOT_POINTS; i++)
             {
-                // 20·10^(3i/N − 1) equals 2·10^(3i/N). So i = 0 gives 2, each N/3 steps multiply x
-                // by 10, and the last point falls just under 2000.
-                x[i] = 20 * Math.Pow(10, (i * 3.0) / Helper.Constants.PLOT_POINTS - 1.0);
+                // The grid of ComputeResponse.frequencies: 10 at i = 0 up to 20000 at the last point.
+                x[i] = 10 * Math.Pow(10, i * 3.30103 / (Helper.Constants.PLOT_POINTS - 1));
             }
 
             this._series0.Append(x, y);
@@ -198,7 +197,7 @@ namespace DSP8_50_MVVM.Plot
                 {
                     for (i = 0; i != Helper.Constants.PLOT_POINTS; i++)
                     {
-                        x[i] = 20 * Math.Pow(10, (i * 3.0) / Helper.Constants.PLOT_POINTS - 1.0);
+                        x[i] = 10 * Math.Pow(10, i * 3.30103 / (Helper.Constants.PLOT_POINTS - 1));
                         // An amplitude of 14.8 stays inside the default ±15 range; z runs at twice
                         // the frequency of y.
                         y[i] = 14.8 * Math.Sin(i / div);
@@ -218,9 +217,9 @@ namespace DSP8_50_MVVM.Plot
                 }
                 else
                 {
-                    for (i = Helper.Constants.PLOT_POINTS - 1; i > 0; i--)
+                    for (i = Helper.Constants.PLOT_POINTS - 1; i >= 0; i--)
                     {
-                        x[i] = 20 * Math.Pow(10, (i * 3.0) / Helper.Constants.PLOT_POINTS - 1.0);
+                        x[i] = 10 * Math.Pow(10, i * 3.30103 / (Helper.Constants.PLOT_POINTS - 1));
                         y[i] = 14.8 * Math.Sin(i / div);
                         z[i] = 14.8 * Math.Sin(2 * i / div);
                     }

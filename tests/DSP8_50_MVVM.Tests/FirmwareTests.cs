@@ -21,5 +21,17 @@ namespace DSP8_50_MVVM.Tests
             Assert.Equal(new byte[] { 0, 0xA5, 0x01, 0, 0, 0x12, 0x00, 0, 0, 0x12, 0x00 }, unit.Written[0][..11]);
             Assert.Equal(new byte[] { 0, 0xA5, 0x11, 0, 0, 0x12, 0x34, 0, 0, 0x12, 0x56, 0, 2, 0xAB, 0xCD }, unit.Written[1][..15]);
         }
+
+        [Fact]
+        public void A_bluetooth_image_erases_every_sector_its_header_and_checksum_reach()
+        {
+            var unit = ScriptedUnit.Install();
+            var firmware = (Firmware)RuntimeHelpers.GetUninitializedObject(typeof(Firmware));
+
+            // The block writer after the erase reaches Windows Forms, which this run does not load.
+            Record.Exception(() => firmware.BinarytoEEProm("BT", "1", "today", new System.IO.MemoryStream(new byte[4000]), false, 4096 * 48));
+
+            Assert.Equal(new byte[] { 0, 0xA5, Helper.Constants.CMD_ERASE_EE_SECTOR, 3, 0, 0, 2 }, unit.Written[0][..7]);
+        }
     }
 }

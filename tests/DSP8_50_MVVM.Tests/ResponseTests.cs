@@ -45,11 +45,13 @@ namespace DSP8_50_MVVM.Tests
             Crossover_Response.Crunch_HP(0, fc, Crossover_Response.Slopes.dB_12, "Butterworth", 0.707);
             Crossover_Response.Crunch_LP(1, fc, Crossover_Response.Slopes.dB_24, "Linkwitz-Riley", 0.707);
             Crossover_Response.Crunch_HP(2, fc, Crossover_Response.Slopes.ALL_PASS, "Butterworth", 0.707);
+            Crossover_Response.Crunch_LP(3, fc, Crossover_Response.Slopes.dB_12, "Chebychev", 0.707);
 
             Assert.Equal(-3.01, dB(Crossover_Response.hp_gains[0, 300]), 1);
             Assert.Equal(-6.02, dB(Crossover_Response.lp_gains[1, 300]), 1);
             Assert.True(dB(Crossover_Response.hp_gains[0, Nearest(fc / 4)]) < -23);
             Assert.Equal(0, dB(Crossover_Response.hp_gains[2, 0]), 6);
+            Assert.True(dB(Crossover_Response.lp_gains[3, Nearest(fc * 4)]) < -20);
         }
 
         [Fact]
