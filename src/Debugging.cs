@@ -35,7 +35,7 @@ namespace DSP8_50_MVVM
             internal const short FormatMessageFromSystem = 0x1000;
 
             [DllImport("kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-            internal static extern int FormatMessage(int dwFlags, ref long lpSource, int dwMessageId, int dwLanguageZId, string lpBuffer, int nSize, int arguments);
+            internal static extern int FormatMessage(int dwFlags, ref long lpSource, int dwMessageId, int dwLanguageId, string lpBuffer, int nSize, int arguments);
         }
     }
 }

@@ -81,11 +81,11 @@ namespace DSP8_50_MVVM
 
             this.Button_Today = new Command(this.Execute_Button_Today);
 
-            BT_Read_Timer.Tick += new EventHandler(bt_real_timer_Tick);
+            BT_Read_Timer.Tick += new EventHandler(bt_read_timer_Tick);
 
         }
 
-        void Upload_PCS(ref byte[] bImage, string version)
+        void Upload_PSC(ref byte[] bImage, string version)
         {
             byte[] packet = new byte[bImage.Length + 193];
             byte[] bytes = Encoding.UTF8.GetBytes(Settings.Default.PSC_Description);
@@ -109,13 +109,13 @@ namespace DSP8_50_MVVM
             vm.Timer.IsEnabled = true;
         }
 
-        void Upload_PCS(MemoryStream memoryStream, string version)
+        void Upload_PSC(MemoryStream memoryStream, string version)
         {
             try
             {
                 memoryStream.Position = 0;
                 byte[] bImage = memoryStream.ToArray();
-                Upload_PCS(ref bImage, version);
+                Upload_PSC(ref bImage, version);
 
             }
             catch (Exception e)
@@ -151,7 +151,7 @@ namespace DSP8_50_MVVM
                     fileStream.CopyTo(memoryStream);
                     fileStream.Close();
 
-                    Upload_PCS(memoryStream, PSC_Version_Loader);
+                    Upload_PSC(memoryStream, PSC_Version_Loader);
 
                     if (streamReader != null)
                         streamReader.Close();
@@ -345,7 +345,7 @@ namespace DSP8_50_MVVM
             }
             return;
         }
-        void bt_real_timer_Tick(object sender, EventArgs e)
+        void bt_read_timer_Tick(object sender, EventArgs e)
         {
 
             if (timer_count++ == 100)
@@ -387,7 +387,7 @@ namespace DSP8_50_MVVM
 
             return retval;
         }
-        async Task<int> updateTextAscync(string s)
+        async Task<int> updateTextAsync(string s)
         {
             Task<int> innerTask = SomeDelay();   // Some other thread blocks for 30ms
             Debug_Text = s;
@@ -398,10 +398,10 @@ namespace DSP8_50_MVVM
 
         void Execute_Button_Test(object obj)
         {
-            vm.Timer_Mute(this.Mute_Chanel, 2000);
+            vm.Timer_Mute(this.Mute_Channel, 2000);
 
         }
-        public int Mute_Chanel
+        public int Mute_Channel
         {
             get
             {
@@ -410,7 +410,7 @@ namespace DSP8_50_MVVM
             set
             {
                 _mute_channel = value;
-                OnPropertyChanged("Mute_Chanel");
+                OnPropertyChanged("Mute_Channel");
             }
         }
 
@@ -558,7 +558,7 @@ namespace DSP8_50_MVVM
             return true;
         }
 
-        private bool GetRemoteFlash(int address, ref byte[] v1, int v2)
+        private bool GetRemoteFlash(int address, ref byte[] buffer, int size)
         {
 
             return true;
@@ -778,7 +778,7 @@ namespace DSP8_50_MVVM
         {
             Start_Bootloader();
         }
-        public Visibility Bootlloader_Button_Visible
+        public Visibility Bootloader_Button_Visible
         {
             get { return Visibility.Hidden; }
         }
@@ -897,7 +897,7 @@ namespace DSP8_50_MVVM
                 loaderBuffer = client.DownloadData(url);
 
                 PSC_Version_Loader = ParseVersion(psc_version);
-                Upload_PCS(ref loaderBuffer, PSC_Version_Loader);
+                Upload_PSC(ref loaderBuffer, PSC_Version_Loader);
             }
             catch (WebException we)
             {

@@ -419,10 +419,10 @@ namespace DSP8_50_MVVM
             USB.Flush();
 
             // A settings file passed on the command line is loaded before vm.init() runs.
-            if(Application.Current.Properties["ArbitraryArgName"] != null)
+            if(Application.Current.Properties["Settings_File"] != null)
             {
-                string filename = Application.Current.Properties["ArbitraryArgName"].ToString();
-                vm.serialize.OpenZipSetttingsFromDisk(filename);
+                string filename = Application.Current.Properties["Settings_File"].ToString();
+                vm.serialize.OpenZipSettingsFromDisk(filename);
                 Properties.Settings.Default.LastFile= filename;// make sure the file for open dialog box matches this command line file
                 
             }

@@ -48,7 +48,7 @@ namespace DSP8_50_MVVM.Model
         /// Reads a settings file, puts its models in the view model, sends them to the unit and
         /// redraws the response.
         /// </summary>
-        public bool OpenZipSetttingsFromDisk(string filename)
+        public bool OpenZipSettingsFromDisk(string filename)
         {
             try
             {
@@ -92,7 +92,7 @@ namespace DSP8_50_MVVM.Model
                 InitialDirectory = Start_Folder(),
                 FileName = Path.GetFileName(Settings.Default.LastFile)
             };
-            if (dialog.ShowDialog() == true && OpenZipSetttingsFromDisk(dialog.FileName))
+            if (dialog.ShowDialog() == true && OpenZipSettingsFromDisk(dialog.FileName))
             {
                 Settings.Default.LastFile = dialog.FileName;
                 Settings.Default.Save();

@@ -381,7 +381,7 @@ namespace DSP8_50_MVVM.Model
             }
         }
 
-		public Visibility Clock_Ratio_Visiblie
+		public Visibility Clock_Ratio_Visible
         {
 			get
             {
@@ -409,7 +409,7 @@ namespace DSP8_50_MVVM.Model
 				_clock_ratio = value;
 
 				OnPropertyChanged("Clock_Ratio_String");
-				OnPropertyChanged("Clock_Ratio_Visiblie");
+				OnPropertyChanged("Clock_Ratio_Visible");
             }
         }
 
