@@ -218,7 +218,7 @@ namespace DSP8_50_MVVM
             int remainder = byteImage.Length % 64;
             blockOut[0] = 0;
             blockOut[1] = 0xA5;
-            blockOut[2] = 0xAF;
+            blockOut[2] = Constants.CMD_SET_MEMORY_BLOCK_EX;
             blockOut[3] = (byte)(address >> 16);
             blockOut[4] = (byte)(address >> 8);
             blockOut[5] = (byte)(address >> 0);
@@ -321,7 +321,7 @@ namespace DSP8_50_MVVM
 
             new_report[0] = 0;
             new_report[1] = 0xa5;
-            new_report[2] = 0xa8;
+            new_report[2] = Constants.CMD_UPDATE_BT_REMOTE;
 
             foreach (string s in bt_commands)
             {
@@ -359,7 +359,7 @@ namespace DSP8_50_MVVM
 
             new_report[0] = 0;
             new_report[1] = 0xa5;
-            new_report[2] = 0xa4;
+            new_report[2] = Constants.CMD_BT_READ;
             new_report[3] = 50;
             if (!USB.Write(ref new_report)) return;
             byte[] readBuffer = USB.Read();
@@ -746,7 +746,7 @@ namespace DSP8_50_MVVM
         {
             Debug_Text = "Waiting to enter Bootloader...";
             vm.status.Allow_Status = false;
-            if (USB.Find_PID(0x239f, 4))
+            if (USB.Find_PID(LocalConstants.ZentevoVendorID, LocalConstants.bootloaderProductID))
             {
                 Debug_Text = "Already Connected";
                 vm.Status_Message("Bootloader Connected", Brushes.Orange);
@@ -756,10 +756,10 @@ namespace DSP8_50_MVVM
 
             buffer[0] = 0x00;
             buffer[1] = 0xa5;
-            buffer[2] = 0xdd;
+            buffer[2] = Constants.CMD_JMP_BOOTLOADER;
             USB.Write(ref buffer);
             int count = 0;
-            while (USB.Find_PID(0x239f, 4) == false)
+            while (USB.Find_PID(LocalConstants.ZentevoVendorID, LocalConstants.bootloaderProductID) == false)
             {
                 Thread.Sleep(100);
                 if (count++ == 40)
@@ -811,7 +811,7 @@ namespace DSP8_50_MVVM
         private MainViewModel.Connected_Device_Enum Start_PS8()
         {
             Debug_Text = "Waiting to enter PS8...";
-            if (USB.Find_PID(0x239f, 12))
+            if (USB.Find_PID(LocalConstants.ZentevoVendorID, LocalConstants.HID_ProductID))
             {
                 Debug_Text = "Already Connected";
                 vm.Status_Message("USB Connected", Brushes.LawnGreen);
@@ -823,10 +823,10 @@ namespace DSP8_50_MVVM
 
             buffer[0] = 0x00;
             buffer[1] = 0xa5;
-            buffer[2] = 0x13;
+            buffer[2] = Constants.CMD_START_APP;
             USB.Write(ref buffer);
             int count = 0;
-            while (USB.Find_PID(0x239f, 12) == false)
+            while (USB.Find_PID(LocalConstants.ZentevoVendorID, LocalConstants.HID_ProductID) == false)
             {
                 Thread.Sleep(100);
                 if (count++ == 40)
@@ -955,7 +955,7 @@ namespace DSP8_50_MVVM
                 if (Simulate == false)
                 {
 
-                    while (USB.Get_USB_Devices(0x239f, 4) == false)
+                    while (USB.Get_USB_Devices(LocalConstants.ZentevoVendorID, LocalConstants.bootloaderProductID) == false)
                         if (DarkMessageBox.Show("Press bootloader button, then click OK", "", DarkMessageBox.Buttons.OKCancel) == System.Windows.Forms.DialogResult.Cancel)
                             return;
 
@@ -989,7 +989,7 @@ namespace DSP8_50_MVVM
 
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             string userRoot = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string startPath = Path.Combine(userRoot, "PS8");
+            string startPath = Path.Combine(userRoot, LocalConstants.Document_Dir);
 
             if (!System.IO.Directory.Exists(startPath)) System.IO.Directory.CreateDirectory(startPath);
             openFileDialog.InitialDirectory = startPath;
@@ -1001,7 +1001,7 @@ namespace DSP8_50_MVVM
             if (Simulate == false)
             {
 
-                while (USB.Get_USB_Devices(0x239f, 4) == false)
+                while (USB.Get_USB_Devices(LocalConstants.ZentevoVendorID, LocalConstants.bootloaderProductID) == false)
                     if (DarkMessageBox.Show("Press bootloader button, then click OK", "", DarkMessageBox.Buttons.OKCancel) == System.Windows.Forms.DialogResult.Cancel)
                         return;
 
@@ -1173,7 +1173,7 @@ namespace DSP8_50_MVVM
 
                 new_report[0] = 0;
                 new_report[1] = 0xa5;
-                new_report[2] = 0x1;
+                new_report[2] = Constants.CMD_Erase_Address;
                 new_report[3] = (byte)(lastErased >> 24);
                 new_report[4] = (byte)(lastErased >> 16);
                 new_report[5] = (byte)(lastErased >> 8);
@@ -1195,7 +1195,7 @@ namespace DSP8_50_MVVM
 
             new_report[0] = 0;
             new_report[1] = 0xa5;
-            new_report[2] = 0x11;
+            new_report[2] = Constants.CMD_Bytes_Program;
             new_report[3] = (byte)(StartAddress >> 24);
             new_report[4] = (byte)(StartAddress >> 16);
             new_report[5] = (byte)(StartAddress >> 8);

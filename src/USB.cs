@@ -189,7 +189,7 @@ namespace DSP8_50_MVVM
 #pragma warning disable CS8602 // Dereference of a possibly null reference.
                 // The unit acknowledges with 0xCC in the second byte; any other reply counts as
                 // Unexpected.
-                if (array[1] == 0xCC)
+                if (array[1] == Helper.Constants.CMD_ACK)
 #pragma warning restore CS8602 // Dereference of a possibly null reference.
                     return Errors.OK;
                 else
@@ -219,7 +219,7 @@ namespace DSP8_50_MVVM
 
                 array[0] = 0;
                 array[1] = 0xA5;
-                array[2] = 0xCC;
+                array[2] = Helper.Constants.CMD_ACK;
 
                 usb_stream.Write(array);
                 return true;

@@ -255,14 +255,14 @@ namespace DSP8_50_MVVM.Model
             }
         }
         /// <summary>
-        /// Largest delay in samples. The same 576 is also written out literally in Max_Delay_Units,
-        /// do_group_max_min and Adjust.
+        /// Largest delay in samples. Max_Delay_Units, do_group_max_min and Adjust use the same
+        /// Constants.MaxDelay.
         /// </summary>
         public double Max_Delay_Samples
         {
             get
             {
-                return 576;
+                return Constants.MaxDelay;
             }
         }
 
@@ -412,7 +412,7 @@ namespace DSP8_50_MVVM.Model
 
             get
             {
-                return Convert_Samples_to_Units(576);
+                return Convert_Samples_to_Units(Constants.MaxDelay);
             }
 
             
@@ -445,7 +445,7 @@ namespace DSP8_50_MVVM.Model
 
             send_val[0] = 0;
             send_val[1] = 0xA5;
-            send_val[2] = 0xCE;
+            send_val[2] = Constants.CMD_OUTPUT_INVERT;
             send_val[3] = b;
             send_val[4] = Utils.CalcChecksum(send_val, 4);
 
@@ -838,7 +838,7 @@ namespace DSP8_50_MVVM.Model
                 if (b == true)
                 {
                     mGroup_Max[group_number] = Math.Max(_samples[channel_number], mGroup_Max[group_number]);
-                    mGroup_Max[group_number] = Math.Min(mGroup_Max[group_number], 576);
+                    mGroup_Max[group_number] = Math.Min(mGroup_Max[group_number], Constants.MaxDelay);
 
                     mGroup_Min[group_number] = Math.Min(_samples[channel_number], mGroup_Min[group_number]);
                     mGroup_Min[group_number] = Math.Max(mGroup_Min[group_number], 0);
@@ -863,7 +863,7 @@ namespace DSP8_50_MVVM.Model
 
             send_val[0] = 0;
             send_val[1] = 0xA5;
-            send_val[2] = 0xD3;
+            send_val[2] = Constants.CMD_SET_DELAY;
 
             UInt16 v = (UInt16)(delay & (UInt16)0xffff);
 
@@ -910,7 +910,7 @@ namespace DSP8_50_MVVM.Model
             Get_Group_Min_Max(group, out min, out max);
             // For example, if the group spans 100 to 500 samples, the step is limited to between
             // -100 and +76.
-            double limit = 576 - max; // maximum amount greatest channel can be changed
+            double limit = Constants.MaxDelay - max; // maximum amount greatest channel can be changed
 
             adjust = val - _samples[adjusted_channel];
             adjust = Math.Min(limit, adjust);

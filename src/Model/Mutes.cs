@@ -254,7 +254,7 @@ namespace DSP8_50_MVVM.Model
 
             send_val[0] = 0;
             send_val[1] = 0xA5;
-            send_val[2] = 0xBA; // mute
+            send_val[2] = Constants.CMD_MUTE_ALL;
             send_val[3] = channels;
             send_val[4] = 0;
 

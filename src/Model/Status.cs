@@ -109,9 +109,7 @@ namespace DSP8_50_MVVM.Model
 				return;
 			}
 
-			// 9119 is the vendor ID; 12 and 4 are the product IDs checked, and 4 is the one
-			// treated as the bootloader.
-			if ((USB.Connected == false) && (USB.Get_USB_Devices(9119, 12) == false) && (USB.Get_USB_Devices(9119, 4) == false))
+			if ((USB.Connected == false) && (USB.Get_USB_Devices(LocalConstants.ZentevoVendorID, LocalConstants.HID_ProductID) == false) && (USB.Get_USB_Devices(LocalConstants.ZentevoVendorID, LocalConstants.bootloaderProductID) == false))
 			{
 				vm.Check_Connected();
 
@@ -121,7 +119,7 @@ namespace DSP8_50_MVVM.Model
 			vm.Check_Connected();
 
 			// In bootloader mode the status command is never sent.
-			if (USB.Find_PID(9119, 4) == true)
+			if (USB.Find_PID(LocalConstants.ZentevoVendorID, LocalConstants.bootloaderProductID) == true)
 			{
 				vm.Status_Message("Bootloader Connected", Brushes.Orange);
 
@@ -146,7 +144,7 @@ namespace DSP8_50_MVVM.Model
 
 			// Send the command
 
-			send[2] = 0x24;
+			send[2] = Constants.CMD_STATUS_R;
 
 			// Send the complement of the sum of the above two bytes
 
