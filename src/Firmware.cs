@@ -27,7 +27,7 @@ namespace DSP8_50_MVVM
     public class Firmware:NotifyObjectBase
     {
         MainView mv;
-        DSP8_50_MVVM.ViewModel.MainViewModel vm;
+        MainViewModel vm;
 
         public ICommand Button_Program_PS8_From_Web { get; }
         public ICommand Button_Program_PSC_From_Web { get; }
@@ -81,7 +81,7 @@ namespace DSP8_50_MVVM
 
             this.Button_Today = new Command(this.Execute_Button_Today);
 
-            BT_Read_Timer.Tick += new EventHandler(bt_read_timer_Tick);
+            BT_Read_Timer.Tick += bt_read_timer_Tick;
 
         }
 
@@ -94,7 +94,6 @@ namespace DSP8_50_MVVM
             Array.Copy(bytes, 0, packet, 48, Math.Min(bytes.Length, 48));
             bytes = Encoding.UTF8.GetBytes(Settings.Default.PSC_Date);
             Array.Copy(bytes, 0, packet, 96, Math.Min(bytes.Length, 48));
-            int ImageSize = bImage.Length;
             bytes = Encoding.UTF8.GetBytes(bImage.Length.ToString());
             Array.Copy(bytes, 0, packet, 144, Math.Min(bytes.Length, 48));
             Array.Copy(bImage, 0, packet, 192, bImage.Length);
@@ -136,7 +135,6 @@ namespace DSP8_50_MVVM
         private void Execute_Upload_PSC(object obj)
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
-            StreamReader streamReader = null;
 
             openFileDialog.Filter = "PSC files (*.bin)|*.bin|All files (*.*)|*.*";
 
@@ -152,15 +150,10 @@ namespace DSP8_50_MVVM
                     fileStream.Close();
 
                     Upload_PSC(memoryStream, PSC_Version_Loader);
-
-                    if (streamReader != null)
-                        streamReader.Close();
                 }
                 catch (Exception e)
                 {
                     DarkMessageBox.Show(e.Message);
-                    if (streamReader != null)
-                        streamReader.Close();
                 }
             }
             else
@@ -215,7 +208,7 @@ namespace DSP8_50_MVVM
             int STRIDE = 64;
             int startByte = 0;
             int blocks = byteImage.Length / STRIDE;
-            int remainder = byteImage.Length % 64;
+            int remainder = byteImage.Length % STRIDE;
             blockOut[0] = 0;
             blockOut[1] = 0xA5;
             blockOut[2] = Constants.CMD_SET_MEMORY_BLOCK_EX;
@@ -236,7 +229,6 @@ namespace DSP8_50_MVVM
             }
 
             vm.Status_Message("");
-            byte[] new_report = new byte[65];
 
             vm.Status_Message("");
             status = TextViewer;
@@ -437,33 +429,25 @@ namespace DSP8_50_MVVM
         private bool LoadFlash(StreamReader sr)
         {
             int cnt = 0;
-            byte[] new_report = new byte[65];
 
-
-
-            new_report[0] = 0;
             TextViewerCR = "*********Erasing Flash*********";
 
             if (!Simulate) { sr.Close(); return false; }
             string line = "";
             char[] delims = { ' ' };
             uint[] buff = new uint[30000];
-            int vals;
             int entries = 0;
-            int lineCount = 0;
 
 
             try
             {
                 while (Utils.GetLine(sr, ref line))
                 {
-                    lineCount++;
                     if (line[0] == 0)
                         break;
                     if (line.Length <= 16 || line.Contains(' '))
                     {
                         string[] st = line.Split(delims);
-                        vals = st.Length;
                         foreach (string s in st)
                         {
                             if (s == "") continue;
@@ -492,7 +476,6 @@ namespace DSP8_50_MVVM
 
             sr.Close();
             TextViewerCR += "Writing Flash";
-            int buffPtr = 0;
 
             byte[] blocks = new byte[512];
             int currentByte = 0;
@@ -516,7 +499,6 @@ namespace DSP8_50_MVVM
                     Array.Copy(hold, 0, imageBlock, imageSize, 4);
                     currentByte += 4;
                     imageSize += 4;
-                    buffPtr++;
                 }
                 TextViewerCR += string.Format("Address: {0:x4}", address);
                 address += 512;
@@ -531,7 +513,6 @@ namespace DSP8_50_MVVM
             }
 
             int test_address = 0;
-            byte[] sync = { 0x1a, 0x2b, 0x3c, 0x4d };
             byte[][] newBlocks = new byte[80][];
 
             int tries = 0;
@@ -632,7 +613,6 @@ namespace DSP8_50_MVVM
             Array.Copy(bytes, 0, packet, 48, Math.Min(bytes.Length, 48));
             bytes = Encoding.UTF8.GetBytes(Date);
             Array.Copy(bytes, 0, packet, 96, Math.Min(bytes.Length, 48));
-            int ImageSize = bImage.Length;
             bytes = Encoding.UTF8.GetBytes(bImage.Length.ToString());
             Array.Copy(bytes, 0, packet, 144, Math.Min(bytes.Length, 48));
             Array.Copy(bImage, 0, packet, 192, bImage.Length);
@@ -963,7 +943,7 @@ namespace DSP8_50_MVVM
                     vm.Connected_Device = MainViewModel.Connected_Device_Enum.BOOTLOADER;
 
                 }
-                if (programFromLocal(newms, Firmware.ProgrammingType.Program, 32) && Simulate == false)
+                if (programFromLocal(newms, ProgrammingType.Program, 32) && Simulate == false)
                 {
                     Start_PS8();
                 }
@@ -984,8 +964,6 @@ namespace DSP8_50_MVVM
         {
 
             TextViewerCR = "";
-            byte[] new_report = new byte[65];
-
 
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             string userRoot = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -1006,7 +984,7 @@ namespace DSP8_50_MVVM
                         return;
 
                 vm.Status_Message("Bootloader Connected", Brushes.Orange);
-                vm.Connected_Device = DSP8_50_MVVM.ViewModel.MainViewModel.Connected_Device_Enum.BOOTLOADER;
+                vm.Connected_Device = MainViewModel.Connected_Device_Enum.BOOTLOADER;
             }
 
             if (openFileDialog.ShowDialog() == true)
@@ -1036,7 +1014,7 @@ namespace DSP8_50_MVVM
 
                 inputStream.Close();
 
-                if (!programFromLocal(memstream, DSP8_50_MVVM.Firmware.ProgrammingType.Program, 32))
+                if (!programFromLocal(memstream, ProgrammingType.Program, 32))
                     return false;
             }
 
@@ -1063,7 +1041,6 @@ namespace DSP8_50_MVVM
         {
 
             lastErased = 0;
-            byte[] new_report = new byte[65];
 
             string errors = "";
 
@@ -1078,7 +1055,6 @@ namespace DSP8_50_MVVM
                 ushort byteCount;
                 UInt32 StartAddress = 0, EndAddress = 0;
                 byte[] Data = new byte[bytesPerRecord];
-                byte[] Garbage = new byte[bytesPerRecord];
                 string sVersion = "";
 
                 sVersion = sr.ReadLine();
@@ -1087,11 +1063,11 @@ namespace DSP8_50_MVVM
                 int incoming_eepromversionId = GetVersionInt(sVersion);
 
                 if (incoming_eepromversionId < oldVersionId)
-                    if (ExpressionDark.DarkMessageBox.Show(string.Format("New version ({0}) in older than current version ({1})", incoming_eepromversionId, oldVersionId), "Notice", DarkMessageBox.Buttons.OKCancel) == System.Windows.Forms.DialogResult.Cancel)
+                    if (DarkMessageBox.Show(string.Format("New version ({0}) in older than current version ({1})", incoming_eepromversionId, oldVersionId), "Notice", DarkMessageBox.Buttons.OKCancel) == System.Windows.Forms.DialogResult.Cancel)
                         return true;
                 TextViewerCR += string.Format("\nCurrent version: {0}", oldVersionId);
                 TextViewerCR += string.Format("\nNew {0}", sVersion);
-                if (ExpressionDark.DarkMessageBox.Show(string.Format("This will erase the current version ({0} and reprogram the device to version {1}." + System.Environment.NewLine + "Make sure that you have saved your settings on all profiles." + System.Environment.NewLine + "Please do not interrupt the process." + System.Environment.NewLine + "Continue ?", oldVersionId, incoming_eepromversionId), "Notice", DarkMessageBox.Buttons.OKCancel, DarkMessageBox.Icon.Question) == System.Windows.Forms.DialogResult.Cancel)
+                if (DarkMessageBox.Show(string.Format("This will erase the current version ({0} and reprogram the device to version {1}." + System.Environment.NewLine + "Make sure that you have saved your settings on all profiles." + System.Environment.NewLine + "Please do not interrupt the process." + System.Environment.NewLine + "Continue ?", oldVersionId, incoming_eepromversionId), "Notice", DarkMessageBox.Buttons.OKCancel, DarkMessageBox.Icon.Question) == System.Windows.Forms.DialogResult.Cancel)
                     return true;
 
                 TextViewerCR += "\nErasing...";

@@ -241,7 +241,7 @@ namespace DSP8_50_MVVM.Helper
             if (restart) log_watch.Restart();
 
             val = val.PadRight(40);
-            log_file_stream.WriteLine($"{val} Elapsed: {((double)log_watch.ElapsedMilliseconds / (double)1000)}\t{DateTime.Now}");
+            log_file_stream.WriteLine($"{val} Elapsed: {(log_watch.ElapsedMilliseconds / 1000.0)}\t{DateTime.Now}");
         }
 
 
@@ -416,7 +416,6 @@ namespace DSP8_50_MVVM.Helper
             else
             {
                 message_stopwatch.Stop();
-                long m = message_stopwatch.ElapsedMilliseconds;
             }
         }
 

@@ -53,13 +53,11 @@ namespace DSP8_50_MVVM.Model
                 PEQ_Response.Clear(channel);
                 if (current_band < 0) // update all
                 {
-                    int i = 0;
                     foreach (PEQ_F_Q_G tuple in peq_f_q_g_collection)
                     {
                         // A band with zero gain is not passed to crunch.
                         if (tuple.gain[channel] != 0.0d)
                             PEQ_Response.crunch(tuple.fc[channel], tuple.gain[channel], tuple.q[channel], channel);
-                        i++;
                     }
                 }
                 else
@@ -164,7 +162,7 @@ namespace DSP8_50_MVVM.Model
     /// </summary>
     internal static class Crossover_Response
     {
-        private static System.Numerics.Complex[] z;
+        private static Complex[] z;
         public static Complex[,] hp_gains;
         public static Complex[,] lp_gains;
         private static int points;

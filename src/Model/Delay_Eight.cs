@@ -491,14 +491,14 @@ namespace DSP8_50_MVVM.Model
         /// </summary>
         public void Set_Phase(byte phase)
             {
-            _phase_out_0 = (byte)(phase & 0x01) == (byte)(0x01);
-            _phase_out_1 = (byte)(phase & 0x02) == (byte)(0x02);
-            _phase_out_2 = (byte)(phase & 0x04) == (byte)(0x04);
-            _phase_out_3 = (byte)(phase & 0x08) == (byte)(0x08);
-            _phase_out_4 = (byte)(phase & 0x10) == (byte)(0x10);
-            _phase_out_5 = (byte)(phase & 0x20) == (byte)(0x20);
-            _phase_out_6 = (byte)(phase & 0x40) == (byte)(0x40);
-            _phase_out_7 = (byte)(phase & 0x80) == (byte)(0x80);
+            _phase_out_0 = (phase & 0x01) == 0x01;
+            _phase_out_1 = (phase & 0x02) == 0x02;
+            _phase_out_2 = (phase & 0x04) == 0x04;
+            _phase_out_3 = (phase & 0x08) == 0x08;
+            _phase_out_4 = (phase & 0x10) == 0x10;
+            _phase_out_5 = (phase & 0x20) == 0x20;
+            _phase_out_6 = (phase & 0x40) == 0x40;
+            _phase_out_7 = (phase & 0x80) == 0x80;
         }
 
 
@@ -846,7 +846,7 @@ namespace DSP8_50_MVVM.Model
                 channel_number++;
             }
         }
-        private void Get_Group_Min_Max(Delay_Eight.Group group, out double min, out double max )
+        private void Get_Group_Min_Max(Group group, out double min, out double max )
         {
             var i = (int)group;
             min = mGroup_Min[i];
@@ -865,7 +865,7 @@ namespace DSP8_50_MVVM.Model
             send_val[1] = 0xA5;
             send_val[2] = Constants.CMD_SET_DELAY;
 
-            UInt16 v = (UInt16)(delay & (UInt16)0xffff);
+            UInt16 v = (UInt16)(delay & 0xffff);
 
             send_val[3] = (byte)(v >> 8);
             send_val[4] = (byte)(delay);
@@ -928,7 +928,7 @@ namespace DSP8_50_MVVM.Model
                     Int16 val16 = (Int16)(_samples[i]);
 
                     OnPropertyChanged("DelayInUnits_" + i.ToString());
-                    Send(i, (int)val16);
+                    Send(i, val16);
                 }
                 i++;
             }

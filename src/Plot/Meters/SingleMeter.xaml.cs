@@ -193,9 +193,9 @@ namespace DSP8_50_MVVM.Plot.Meters
         {
             int iD = (int)uiD;
             if (n == 1)
-                return (double)(iD) / (Math.Pow(2.0, (double)m) - 1.0);
+                return iD / (Math.Pow(2.0, m) - 1.0);
             else
-                return (double)(iD) / (Math.Pow(2.0, (double)m));
+                return iD / Math.Pow(2.0, m);
         }
 
         private double crunchMs(uint ui_ms)
